@@ -232,6 +232,19 @@ namespace GalriRix
         {
             return encontraPosicao(stp, "_Last_Left_Bottom_PesqHori", ref nomeField);
         }
+        public static float[] encontraPosicao(PdfStamper stp, String strPos, ref String nomeField)
+        {
+            if (nomeField == null || nomeField.Length == 0)
+                nomeField = GetSignFieldName(stp);
+
+            if (strPos.ToLower().IndexOf("page=") >= 0)
+                return convertePosicao(stp, strPos);
+            else
+                if (strPos.StartsWith("_"))
+                return pesquisaPosicao(stp, strPos);
+            else
+                return obtemPosicaoField(stp, strPos);
+        }
         #endregion
         #region obtemPosicaoField
         public static float[] obtemPosicaoField(PdfStamper stp, String strNomeField)
@@ -1149,7 +1162,7 @@ namespace GalriRix
         #region assinatura
         public static int SignHashed(string fileNameIn, string fileNameOut, bool assVisivel, X509Certificate2 cardSig, System.ValueType dateSign, String pathImgAssin, String pathImgFundo, PdfSignatureAppearance.SignatureRender signRender)
         {
-            return SignHashed(fileNameIn, fileNameOut, assVisivel, cardSig, dateSign, null, null, signRender,"_Last_Left_Bottom_PesqHori",null);
+            return SignHashed(fileNameIn, fileNameOut, assVisivel, cardSig, dateSign, pathImgAssin, pathImgFundo, signRender,"_Last_Left_Bottom_PesqHori",null);
 
         }
         public static int SignHashed(string fileNameIn, string fileNameOut, bool assVisivel, bool descricao, X509Certificate2 cardSig, System.ValueType dateSign)
@@ -1261,7 +1274,7 @@ namespace GalriRix
             try
             {
                 pdfReader = new PdfReader(File.ReadAllBytes(fileNameIn));
-                fos = new FileStream(fileNameIn, FileMode.Open);
+                fos = new FileStream(Path.GetTempFileName(), FileMode.Create, FileAccess.ReadWrite, FileShare.None, 4096, FileOptions.DeleteOnClose);
                 stp = new PdfStamper(pdfReader, fos);
                 fieldPosition = stp.AcroFields.GetFieldPositions(fieldName);
                 stp.Close();
