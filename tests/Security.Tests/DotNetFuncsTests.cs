@@ -79,7 +79,7 @@ public class DotNetFuncsTests
         string pdf = Ambiente.Pdf("campo.pdf");
         Assert.Equal(1, DotNetFuncs.insertSignField(pdf, pdf, "_First_Right_Top_PesqVert", "Aprovacao"));
         Assert.Equal(new[] { "Aprovacao" }, DotNetFuncs.getBlackSignNames(pdf).ToArray());
-        Assert.Equal(1, Assina(pdf, true, null, "Aprovacao"));
+        Assert.Equal(1, Assina(pdf, true, "Aprovacao", "Aprovacao"));
         Assert.Empty(DotNetFuncs.getBlackSignNames(pdf));
         Assert.True(DotNetFuncs.isSigned(pdf));
     }

@@ -22,7 +22,7 @@ public unsafe class JavaTests
     // escolhe o certificado do ambiente pelo seu id, como um programa Java faz
     static string CarregaCertificado()
     {
-        Ambiente.Certificado.GetHashCode();
+        Ambiente.Certificado.GetHashCode(); // instala o certificado do ambiente
         var ids = new object[1];
         Assert.Equal(1, Module1.Java_lorriria_1digsign_n_1assinapdf_of_1listaCertificados___3_3Ljava_lang_String_2Z(Env, Obj, (_jobjectArray*)Jvm.NovaRef(ids), 1));
         string id = (string)((object[])ids[0])[0];
