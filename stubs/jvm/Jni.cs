@@ -10,7 +10,6 @@ public struct _jstring { }
 public struct _jobjectArray { }
 public struct _jarray { }
 public struct _jclass { }
-public struct _jthrowable { }
 public struct _jmethodID { }
 
 // classe Java, pelo seu nome JNI (ex.: "java/lang/String")
@@ -93,9 +92,5 @@ public unsafe struct JNIEnv_ {
     }
 
     public int ThrowNew(_jclass* clazz, sbyte* msg) { Jvm.Lanca(((ClasseJava)O(clazz)).Nome, Jvm.Texto(msg)); return 0; }
-    public byte ExceptionCheck() => (byte)(Jvm.pendente != null ? 1 : 0);
-    public _jthrowable* ExceptionOccurred() => (_jthrowable*)Jvm.NovaRef(Jvm.pendente);
     public void ExceptionClear() { Jvm.pendente = null; }
-
-    public void DeleteLocalRef(_jobject* obj) { if (obj != null) GCHandle.FromIntPtr((IntPtr)obj).Free(); }
 }

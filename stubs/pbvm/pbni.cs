@@ -13,7 +13,7 @@ public struct pbobject
 #region IPB_Value
 public unsafe struct IPB_Value
 {
-    public const short pbvalue_notype = 0, pbvalue_int = 1, pbvalue_boolean = 7;
+    public const short pbvalue_int = 1, pbvalue_boolean = 7;
 
     public short type;
     public long valor;
