@@ -18,11 +18,10 @@ static class Ambiente
     {
         Directory.CreateDirectory(Pasta);
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Pasta, "config"));
-        Corre("openssl", "req -x509 -newkey rsa:2048 -nodes -days 30 -subj \"/CN=Assinante de Teste\" -keyout chave.pem -out cert.pem");
-        Corre("openssl", "pkcs12 -export -in cert.pem -inkey chave.pem -passout pass:senha -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1 -out cert.p12");
-        Corre("openssl", "x509 -in cert.pem -outform DER -out cert.cer");
-        Corre("certmgr", "-importKey -c -p senha My cert.p12");
-        Corre("certmgr", "-add -c My cert.cer");
+        // cert.p12/cert.cer: feitos uma vez com os passos do README (válidos até 2046), de uma chave que o Mono usa
+        string dir = AppDomain.CurrentDomain.BaseDirectory;
+        Corre("certmgr", "-importKey -c -p senha My \"" + Path.Combine(dir, "cert.p12") + "\"");
+        Corre("certmgr", "-add -c My \"" + Path.Combine(dir, "cert.cer") + "\"");
         var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
         store.Open(OpenFlags.ReadOnly);
         Certificado = store.Certificates[0];

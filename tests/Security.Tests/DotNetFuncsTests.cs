@@ -42,6 +42,14 @@ public class DotNetFuncsTests
     }
 
     [Fact]
+    public void AssinarSobreSaidaMaisLongaNaoDeixaOFimAntigo()
+    {
+        string pdf = Ambiente.Pdf("curto.pdf"), saida = Ambiente.Pdf("longo.pdf", 200);
+        Assert.Equal(1, DotNetFuncs.SignHashed(pdf, saida, false, true, Ambiente.Certificado, null));
+        Assert.True(DotNetFuncs.isSigned(saida));
+    }
+
+    [Fact]
     public void AssinaturaVisivelComImagensNumaPosicaoDada()
     {
         string pdf = Ambiente.Pdf("imagens.pdf", 2), img = Path.Combine(Ambiente.Pasta, "img.png");

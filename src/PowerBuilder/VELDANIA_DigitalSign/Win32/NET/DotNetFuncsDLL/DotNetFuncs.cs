@@ -1025,7 +1025,7 @@ namespace GalriRix
                 Org.BouncyCastle.X509.X509CertificateParser cp = new Org.BouncyCastle.X509.X509CertificateParser();
                 certificates = new Org.BouncyCastle.X509.X509Certificate[] { cp.ReadCertificate(cert.RawData) };
                 pdfReader = new PdfReader(File.ReadAllBytes(fileNameIn));
-                fileStream = new FileStream(fileNameOut, FileMode.OpenOrCreate);
+                fileStream = new FileStream(fileNameOut, FileMode.Create);
 
                 stamper = PdfStamper.CreateSignature(pdfReader, fileStream, '\0', null, true);
                 appearance = stamper.SignatureAppearance;
@@ -1402,7 +1402,7 @@ namespace GalriRix
             try
             {
                 pdfReader = new PdfReader(File.ReadAllBytes(fileNameIn));
-                fileStream = new FileStream(fileNameOut, FileMode.OpenOrCreate);
+                fileStream = new FileStream(fileNameOut, FileMode.Create);
 
                 stamper = new PdfStamper(pdfReader, fileStream, '\0', true);
 
