@@ -16,7 +16,7 @@ namespace iTextSharp.text.pdf
         internal PdfName(L.PdfName n) : base(n) { }
         internal L.PdfName N => (L.PdfName)O;
         public static readonly PdfName CONTENTS = new PdfName(L.PdfName.Contents), DA = new PdfName(L.PdfName.Da),
-            ADOBE_PPKMS = new PdfName(L.PdfName.AdobePpkms), ADBE_PKCS7_SHA1 = new PdfName(L.PdfName.AdbePkcs7Sha1);
+            ADOBE_PPKMS = new PdfName(L.PdfName.AdobePpkms), ADBE_PKCS7_DETACHED = new PdfName(L.PdfName.AdbePkcs7Detached);
     }
 
     public class PdfString : PdfObject

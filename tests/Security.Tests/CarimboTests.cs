@@ -36,7 +36,8 @@ public class CarimboTests
         SignerInformation s = Assinante(pdf);
         var atributo = s.UnsignedAttributes[new DerObjectIdentifier(X509Utils.ID_TIME_STAMP_TOKEN)];
         var token = new TimeStampToken(new CmsSignedData(atributo.AttrValues[0].GetEncoded()));
-        Assert.Equal(new SHA1Managed().ComputeHash(s.GetSignature()), token.TimeStampInfo.GetMessageImprintDigest());
+        Assert.Equal(new SHA256Managed().ComputeHash(s.GetSignature()), token.TimeStampInfo.GetMessageImprintDigest());
+        Assert.Equal(new[] { "2.16.840.1.101.3.4.2.1", "2.16.840.1.101.3.4.2.1" }, new[] { s.DigestAlgOid, token.TimeStampInfo.MessageImprintAlgOid });
     }
 
     [Fact]

@@ -73,6 +73,17 @@ public class DotNetFuncsTests
     }
 
     [Fact]
+    public void PesquisaV2PassaAOutraPaginaQuandoAUltimaEstaCheia()
+    {
+        string pdf = Ambiente.Pdf("cheia.pdf", 2);
+        for (int x = 15; x < 400; x += 188)
+            for (int y = 15; y < 800; y += 100)
+                DotNetFuncs.insertSignField(pdf, pdf, "page=2_left=" + x + "_bottom=" + y + "_right=" + (x + 168) + "_top=" + (y + 80), "C" + x + "_" + y);
+        var stp = new PdfStamper(new PdfReader(File.ReadAllBytes(pdf)), new MemoryStream());
+        Assert.Equal(new float[] { 1, 10, 10, 188, 100 }, DotNetFuncs.pesquisaPosicaoV2(stp, false, false, false));
+    }
+
+    [Fact]
     public void ConvertePosicaoEscalaELimitaAPagina()
     {
         var stp = new PdfStamper(new PdfReader(File.ReadAllBytes(Ambiente.Pdf("escala.pdf"))), new MemoryStream());

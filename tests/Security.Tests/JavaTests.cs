@@ -120,8 +120,12 @@ public unsafe class CartaoTests
     {
         string pdf = Ambiente.Pdf("campo-cartao.pdf", 2);
         DotNetFuncs.insertSignField(pdf, pdf, "page=2_left=119_bottom=84.2_right=300_top=150", "CC");
+        byte[] entrada = File.ReadAllBytes(pdf);
         var ficheiros = (_jobjectArray*)Jvm.NovaRef(new object[] { pdf });
         Assert.Equal(1, Module1.Java_lorriria_1digsign_n_1assinapdf_of_1assinaMultiplosPdfsPosField(Env, Obj, ficheiros, Lote, 0, 0, 0, null, null, null, S("CC")));
+        Assert.Equal(entrada, File.ReadAllBytes(pdf));
+        string nome = null;
+        Assert.Null(DotNetFuncs.getPositionByFieldPosiName(pdf, Ambiente.Pasta, "Outro", ref nome));
         var p = Pedido("campo-cartao.pdf");
         Assert.Equal(new object[] { 2, 0.2, 0.9 }, new object[] { p.Pagina, Math.Round(p.X, 4), Math.Round(p.Y, 4) });
         Assert.False(DotNetFuncs.hasField(p.Saida, "CC"));

@@ -40,9 +40,10 @@ namespace GalriRix
         {
             SignedCms s = new SignedCms(new System.Security.Cryptography.Pkcs.ContentInfo(msg), detached);
            
-            RSACryptoServiceProvider signerPrivateKey = (RSACryptoServiceProvider)signerCert.PrivateKey;
+            RSA signerPrivateKey = signerCert.GetRSAPrivateKey();
             CmsSigner cmsSigner = new CmsSigner(signerCert);
             cmsSigner.IncludeOption = X509IncludeOption.EndCertOnly;
+            cmsSigner.DigestAlgorithm = new Oid("2.16.840.1.101.3.4.2.1"); // SHA-256
 
             s.ComputeSignature(cmsSigner, false);
             byte[] retorno = s.Encode();
@@ -67,7 +68,7 @@ namespace GalriRix
                 {
                     byte[] assinatura = signer.GetSignature();
 
-                    byte[] hash = new SHA1CryptoServiceProvider().ComputeHash(assinatura);
+                    byte[] hash = new SHA256CryptoServiceProvider().ComputeHash(assinatura);
                     byte[] timestampToken = X509Utils.GetTimestampToken(null,null, hash);
 
                     hashT=new Hashtable();
@@ -973,6 +974,27 @@ namespace GalriRix
                         left = left_right * 188 + left;
                     }
                 }
+                //página cheia: pesquisa na página seguinte; sem mais páginas, fica na posição inicial
+                if ((bottom + signH + 10) > pageNo.Top || (bottom - 10) < pageNo.Bottom
+                    || (left + 178 + 10) > pageNo.Right || (left - 10) < pageNo.Left)
+                {
+                    bool semPaginas = (startAt + pageTemp < 1) || (startAt + pageTemp > stp.Reader.NumberOfPages);
+                    if (semPaginas)
+                        pageTemp = firstPage ? 1 : stp.Reader.NumberOfPages;
+                    else
+                        pageTemp = startAt + pageTemp;
+                    pageNo = stp.Reader.GetPageSizeWithRotation(pageTemp);
+                    if (left_right < 0)
+                        left = pageNo.Right - 178f - 10f;
+                    else
+                        left = pageNo.Left + 10f;
+                    if (desc_asc < 0)
+                        bottom = pageNo.Top - signH - 10f;
+                    else
+                        bottom = pageNo.Bottom + 10f;
+                    if (semPaginas)
+                        break;
+                }
             }
             #endregion
             retorno = new float[5];
@@ -1003,7 +1025,6 @@ namespace GalriRix
             X509Certificate2 cert = null;
             byte[] msg;
             byte[] data = null;
-            HashAlgorithm sha;
             Rectangle rect = null;
             PdfReader pdfReader = null;
             int page;
@@ -1081,7 +1102,7 @@ namespace GalriRix
                     }
                 }
                 appearance.SetCrypto(null, certificates, null, PdfSignatureAppearance.SELF_SIGNED);
-                dic = new PdfSignature(PdfName.ADOBE_PPKMS, PdfName.ADBE_PKCS7_SHA1);
+                dic = new PdfSignature(PdfName.ADOBE_PPKMS, PdfName.ADBE_PKCS7_DETACHED);
                 dt = new DateTime(0L);
                 if (appearance.SignDate == dt) {
                     dic.Date = new PdfDate();
@@ -1110,15 +1131,13 @@ namespace GalriRix
                 i = 0;
                 int a = 0;
                 data = new byte[size];
-                sha = new SHA1CryptoServiceProvider();
+                MemoryStream conteudo = new MemoryStream();
                 while ((rd = s.Read(data, 0, size)) > 0)
                 {
-                    sha.TransformBlock(data, 0, rd, data, 0);
+                    conteudo.Write(data, 0, rd);
                     a += rd;
                 }
-                sha.TransformFinalBlock(data, 0, 0);
-                msg = SignMsg(sha.Hash, cert, false);
-                sha.Clear();
+                msg = SignMsg(conteudo.ToArray(), cert, true);
                 buf = new byte[estimatedSize];
                 while (i < estimatedSize)
                 {
@@ -1319,7 +1338,7 @@ namespace GalriRix
             try
             {
                 pdfReader = new PdfReader(File.ReadAllBytes(fileNameIn));
-                fos = new FileStream(fileNameIn, FileMode.OpenOrCreate);
+                fos = new FileStream(Path.GetTempFileName(), FileMode.Create, FileAccess.ReadWrite, FileShare.None, 4096, FileOptions.DeleteOnClose);
 
                 stp = new PdfStamper(pdfReader, fos, '\0', true);
 
@@ -1327,7 +1346,7 @@ namespace GalriRix
                 fieldPosition = null;
 
                 fieldPosition = stp.AcroFields.GetFieldPositions(fieldName);
-                if (fieldPosition.Count > 0)
+                if (fieldPosition != null && fieldPosition.Count > 0)
                 {
                     posicao = new float[6];
                     posicao[0] = (float)fieldPosition[0].page;

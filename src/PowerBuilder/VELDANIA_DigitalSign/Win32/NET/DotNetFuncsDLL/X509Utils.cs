@@ -18,7 +18,7 @@ namespace GalriRix
 
         #region function GetTimestampToken
         // Pede um carimbo temporal (RFC 3161) para o hash indicado e devolve o token codificado.
-        // tsaUrl nulo: usa a configuração DIGSIGN_TSA_URL; digestOid nulo: SHA-1.
+        // tsaUrl nulo: usa a configuração DIGSIGN_TSA_URL; digestOid nulo: SHA-256.
         public static byte[] GetTimestampToken(String tsaUrl, String digestOid, byte[] hash)
         {
             if (tsaUrl == null)
@@ -26,7 +26,7 @@ namespace GalriRix
             if (String.IsNullOrEmpty(tsaUrl))
                 throw new InvalidOperationException("URL do servidor de carimbo temporal não configurado (" + TSA_URL_SETTING + ")");
             if (digestOid == null)
-                digestOid = TspAlgorithms.Sha1;
+                digestOid = TspAlgorithms.Sha256;
 
             TimeStampRequestGenerator reqGen = new TimeStampRequestGenerator();
             reqGen.SetCertReq(true);
