@@ -978,11 +978,10 @@ namespace GalriRix
                 if ((bottom + signH + 10) > pageNo.Top || (bottom - 10) < pageNo.Bottom
                     || (left + 178 + 10) > pageNo.Right || (left - 10) < pageNo.Left)
                 {
-                    bool semPaginas = (startAt + pageTemp < 1) || (startAt + pageTemp > stp.Reader.NumberOfPages);
+                    pageTemp = startAt + pageTemp;
+                    bool semPaginas = (pageTemp < 1) || (pageTemp > stp.Reader.NumberOfPages);
                     if (semPaginas)
                         pageTemp = firstPage ? 1 : stp.Reader.NumberOfPages;
-                    else
-                        pageTemp = startAt + pageTemp;
                     pageNo = stp.Reader.GetPageSizeWithRotation(pageTemp);
                     if (left_right < 0)
                         left = pageNo.Right - 178f - 10f;
