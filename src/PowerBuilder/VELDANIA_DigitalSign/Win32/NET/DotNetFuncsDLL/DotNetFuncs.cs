@@ -40,7 +40,6 @@ namespace GalriRix
         {
             SignedCms s = new SignedCms(new System.Security.Cryptography.Pkcs.ContentInfo(msg), detached);
            
-            RSA signerPrivateKey = signerCert.GetRSAPrivateKey();
             CmsSigner cmsSigner = new CmsSigner(signerCert);
             cmsSigner.IncludeOption = X509IncludeOption.EndCertOnly;
             cmsSigner.DigestAlgorithm = new Oid("2.16.840.1.101.3.4.2.1"); // SHA-256
@@ -72,7 +71,7 @@ namespace GalriRix
                     byte[] timestampToken = X509Utils.GetTimestampToken(null,null, hash);
 
                     hashT=new Hashtable();
-                    DerSet derSet = new DerSet((Asn1Encodable)new Asn1InputStream(timestampToken).ReadObject()); 
+                    DerSet derSet = new DerSet(new Asn1InputStream(timestampToken).ReadObject()); 
                     attribute = new Org.BouncyCastle.Asn1.Cms.Attribute(new DerObjectIdentifier(X509Utils.ID_TIME_STAMP_TOKEN), derSet);
                     hashT.Add(X509Utils.ID_TIME_STAMP_TOKEN, attribute);
 
@@ -132,9 +131,8 @@ namespace GalriRix
             store.Open(OpenFlags.OpenExistingOnly);
             certs.AddRange(store.Certificates.Find(X509FindType.FindByTimeValid, d, false));
 
-            System.Security.Cryptography.X509Certificates.X509Certificate2Collection certs2 = new System.Security.Cryptography.X509Certificates.X509Certificate2Collection();
             string CNChange = "(Teste) EC de Assinatura Digital Qualificada do Cartão de Cidadão 0008";
-            certs2 = (System.Security.Cryptography.X509Certificates.X509Certificate2Collection)store.Certificates.Find(X509FindType.FindByIssuerName, CNChange, false);
+            System.Security.Cryptography.X509Certificates.X509Certificate2Collection certs2 = store.Certificates.Find(X509FindType.FindByIssuerName, CNChange, false);
             X509Certificate2Enumerator x509Enum = certs2.GetEnumerator();
             if (x509Enum.MoveNext())
             {
@@ -257,7 +255,7 @@ namespace GalriRix
             if ((fieldPos != null) && (fieldPos.Count > 0))
             {
                 posicao = new float[5];
-                posicao[0] = (float)fieldPos[0].page;
+                posicao[0] = fieldPos[0].page;
                 posicao[1] = fieldPos[0].position.Left;
                 posicao[2] = fieldPos[0].position.Bottom;
                 posicao[3] = fieldPos[0].position.Right;
@@ -685,14 +683,14 @@ namespace GalriRix
             float left_x_percent;
             float top_y_percent;
             if (left_right < 0)
-                left_x_percent = (float)(pageNo.Right - 178f - 10f);
+                left_x_percent = pageNo.Right - 178f - 10f;
             else
-                left_x_percent = (float)(pageNo.Left + 10f);
+                left_x_percent = pageNo.Left + 10f;
 
             if (desc_asc < 0)
-                top_y_percent = (float)(pageNo.Top - signH - 10f);
+                top_y_percent = pageNo.Top - signH - 10f;
             else
-                top_y_percent = (float)(pageNo.Bottom + 10f);
+                top_y_percent = pageNo.Bottom + 10f;
 
             bool auxFirst = true;
             if ((1 <= page) && (page <= stp.Reader.NumberOfPages))
@@ -744,9 +742,9 @@ namespace GalriRix
                                 || (left_x_percent - 10) < pageNo.Left)
                             {
                                 if (left_right < 0)
-                                    left_x_percent = (float)(pageNo.Right - 178f - 10.0f);
+                                    left_x_percent = pageNo.Right - 178f - 10.0f;
                                 else
-                                    left_x_percent = (float)(pageNo.Left + 10.0f);
+                                    left_x_percent = pageNo.Left + 10.0f;
                                 top_y_percent = (signH + 10.0f) * desc_asc + top_y_percent;
                             }
                         }
@@ -757,9 +755,9 @@ namespace GalriRix
                                 || (top_y_percent - 10) < pageNo.Bottom)
                             {
                                 if (desc_asc < 0)
-                                    top_y_percent = (float)(pageNo.Top - signH - 10.0f);
+                                    top_y_percent = pageNo.Top - signH - 10.0f;
                                 else
-                                    top_y_percent = (float)(pageNo.Bottom + 10.0f);
+                                    top_y_percent = pageNo.Bottom + 10.0f;
                                 left_x_percent = 188.0f * left_right + left_x_percent;
                             }
                         }
@@ -795,7 +793,7 @@ namespace GalriRix
                 numSectors = 18;
                 signHeight = 90;
             }
-            double numRows = (double)numSectors / 3.0;
+            double numRows = numSectors / 3.0;
             double colWidth = (page_width - 30.0 - 30.0) / 3.0;
             rectf[0] = 30f;
             rectf[2] = 30f;
@@ -808,27 +806,27 @@ namespace GalriRix
                 {
                     rowNumber = rowIndex;
                 }
-                double offsetY = (numRows - (double)rowNumber) * (page_height - 80.0) / numRows;
-                rectf[1] = (float)((double)rectf[1] + offsetY);
-                rectf[3] = (float)((double)rectf[3] + offsetY);
+                double offsetY = (numRows - rowNumber) * (page_height - 80.0) / numRows;
+                rectf[1] = (float)(rectf[1] + offsetY);
+                rectf[3] = (float)(rectf[3] + offsetY);
             }
             int column = sector - sector / 3 * 3;
             double offsetX;
             if (column == 2)
             {
                 offsetX = colWidth;
-                rectf[0] = (float)((double)rectf[0] + offsetX);
-                rectf[2] = (float)((double)rectf[2] + offsetX);
+                rectf[0] = (float)(rectf[0] + offsetX);
+                rectf[2] = (float)(rectf[2] + offsetX);
             }
             if (column == 0)
             {
                 offsetX = colWidth * 2.0;
-                rectf[0] = (float)((double)rectf[0] + offsetX);
-                rectf[2] = (float)((double)rectf[2] + offsetX);
+                rectf[0] = (float)(rectf[0] + offsetX);
+                rectf[2] = (float)(rectf[2] + offsetX);
             }
-            rectf[1] = (float)((double)rectf[1] + 56.0);
-            rectf[2] = (float)((double)rectf[2] + colWidth);
-            rectf[3] = ((float)((double)rectf[3] + (signHeight + 40.0 + 16.0)));
+            rectf[1] = (float)(rectf[1] + 56.0);
+            rectf[2] = (float)(rectf[2] + colWidth);
+            rectf[3] = (float)(rectf[3] + (signHeight + 40.0 + 16.0));
             return rectf;
         }
         #region pesquisaPosicaoV2
@@ -899,13 +897,13 @@ namespace GalriRix
                 signH = 90f;
             #region cPosInic
             if (left_right < 0)
-                left = (float)(pageNo.Right - 178 - 10);
+                left = pageNo.Right - 178 - 10;
             else
-                left = (float)(pageNo.Left + 10);
+                left = pageNo.Left + 10;
             if (desc_asc < 0)
-                bottom = (float)(pageNo.Top - signH - 10);
+                bottom = pageNo.Top - signH - 10;
             else
-                bottom = (float)(pageNo.Bottom + 10);
+                bottom = pageNo.Bottom + 10;
             #endregion
             if ((pageTemp < 1) || (pageTemp > stp.Reader.NumberOfPages))
             {
@@ -916,13 +914,13 @@ namespace GalriRix
                 if ((pageTemp > 0) && (pageTemp <= stp.Reader.NumberOfPages))
                     pageNo = stp.Reader.GetPageSizeWithRotation(pageTemp);
                 if (left_right < 0)
-                    left = (float)(pageNo.Right - 270 - 10);
+                    left = pageNo.Right - 270 - 10;
                 else
-                    left = (float)(pageNo.Left + 10);
+                    left = pageNo.Left + 10;
                 if (desc_asc < 0)
-                    bottom = (float)(pageNo.Top - 50 - 10);
+                    bottom = pageNo.Top - 50 - 10;
                 else
-                    bottom = (float)(pageNo.Bottom + 10);
+                    bottom = pageNo.Bottom + 10;
 
                 retorno = new float[5];
                 retorno[0] = pageTemp;
@@ -1032,12 +1030,11 @@ namespace GalriRix
             List<String> fieldsNames;
             PdfDictionary dic2=null;
             Dictionary<PdfName, int> exc=null;
-            DateTime dt;
 
             try
             {
                 if (cardSig != null)
-                    cert = new X509Certificate2((System.Security.Cryptography.X509Certificates.X509Certificate)cardSig);
+                    cert = new X509Certificate2(cardSig);
 
                 if (cert == null)
                     return 0;
@@ -1054,8 +1051,7 @@ namespace GalriRix
                 }
                 else 
                 {
-                    DateTime now = DateTime.Now;
-                    appearance.SignDate = now;
+                    appearance.SignDate = DateTime.Now;
                 }
                 appearance.Location = RegionInfo.CurrentRegion.DisplayName;
                 appearance.Acro6Layers = true;
@@ -1102,14 +1098,12 @@ namespace GalriRix
                 }
                 appearance.SetCrypto(null, certificates, null, PdfSignatureAppearance.SELF_SIGNED);
                 dic = new PdfSignature(PdfName.ADOBE_PPKMS, PdfName.ADBE_PKCS7_DETACHED);
-                dt = new DateTime(0L);
-                if (appearance.SignDate == dt) {
+                if (appearance.SignDate == DateTime.MinValue) {
                     dic.Date = new PdfDate();
                 }
                 else 
                 {
-                    DateTime aux = appearance.SignDate;
-                    dic.Date = new PdfDate(aux);
+                    dic.Date = new PdfDate(appearance.SignDate);
                 }
                 dic.Name = PdfPKCS7.GetSubjectFields(certificates[0]).GetField("CN");
                 if (appearance.Reason != null)
@@ -1128,13 +1122,11 @@ namespace GalriRix
 
                 Stream s = appearance.RangeStream;
                 i = 0;
-                int a = 0;
                 data = new byte[size];
                 MemoryStream conteudo = new MemoryStream();
                 while ((rd = s.Read(data, 0, size)) > 0)
                 {
                     conteudo.Write(data, 0, rd);
-                    a += rd;
                 }
                 msg = SignMsg(conteudo.ToArray(), cert, true);
                 buf = new byte[estimatedSize];
@@ -1234,7 +1226,6 @@ namespace GalriRix
         {
             PdfStamper stp = null;
             FileStream fos =null;
-            stp = null;
             PdfReader pdfReader = null;
 
             try
@@ -1286,7 +1277,6 @@ namespace GalriRix
 
             PdfReader pdfReader = null;
             PdfStamper stp=null;
-            pdfReader = null;
             IList<AcroFields.FieldPosition> fieldPosition = null;
 
             try
@@ -1331,7 +1321,6 @@ namespace GalriRix
             PdfStamper stp = null;
             FileStream fos =null;
             float[] posicao = null;
-            stp = null;
             PdfReader pdfReader = null;
 
             try
@@ -1342,13 +1331,12 @@ namespace GalriRix
                 stp = new PdfStamper(pdfReader, fos, '\0', true);
 
                 IList<AcroFields.FieldPosition> fieldPosition=null;
-                fieldPosition = null;
 
                 fieldPosition = stp.AcroFields.GetFieldPositions(fieldName);
                 if (fieldPosition != null && fieldPosition.Count > 0)
                 {
                     posicao = new float[6];
-                    posicao[0] = (float)fieldPosition[0].page;
+                    posicao[0] = fieldPosition[0].page;
                     posicao[1] = fieldPosition[0].position.Left;
                     posicao[2] = fieldPosition[0].position.Bottom;
                     posicao[3] = pdfReader.GetPageSize(1).Right;
@@ -1472,8 +1460,6 @@ namespace GalriRix
             PdfReader pdfReader = null;
             ArrayList retorno = null;
 
-            pdfReader = null;
-
             try
             {
                 pdfReader = new PdfReader(File.ReadAllBytes(fileNameIn));
@@ -1517,7 +1503,7 @@ namespace GalriRix
 
                 for (int k = 0; k < names.Count; ++k)
                 {
-                    String name = (String)names[k];
+                    String name = names[k];
 
                     if (!af.SignatureCoversWholeDocument(name))
                         continue;
