@@ -42,7 +42,7 @@ namespace GalriRix
            
             CmsSigner cmsSigner = new CmsSigner(signerCert);
             cmsSigner.IncludeOption = X509IncludeOption.EndCertOnly;
-            cmsSigner.DigestAlgorithm = new Oid("2.16.840.1.101.3.4.2.1"); // SHA-256
+            cmsSigner.DigestAlgorithm = new Oid(CmsSignedGenerator.DigestSha256);
 
             s.ComputeSignature(cmsSigner, false);
             byte[] retorno = s.Encode();

@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Net;
 
+using Org.BouncyCastle.Asn1.Cmp;
+using Org.BouncyCastle.Asn1.Pkcs;
 using Org.BouncyCastle.Math;
 using Org.BouncyCastle.Security;
 using Org.BouncyCastle.Tsp;
@@ -11,7 +13,7 @@ namespace GalriRix
 	public class X509Utils
 	{
         // Atributo não assinado id-aa-timeStampToken (RFC 3161, apêndice A)
-        public const String ID_TIME_STAMP_TOKEN = "1.2.840.113549.1.9.16.2.14";
+        public static readonly String ID_TIME_STAMP_TOKEN = PkcsObjectIdentifiers.IdAASignatureTimeStampToken.Id;
 
         // Configuração com o URL do servidor de carimbo temporal (TSA)
         private const String TSA_URL_SETTING = "DIGSIGN_TSA_URL";
@@ -66,7 +68,7 @@ namespace GalriRix
             response.Validate(request);
 
             // Estado diferente de granted (0) / grantedWithMods (1): pedido recusado
-            if (response.Status > 1 || response.TimeStampToken == null)
+            if (response.Status > (int)PkiStatus.GrantedWithMods || response.TimeStampToken == null)
                 throw new TspException("Carimbo temporal recusado pelo servidor (estado " + response.Status + "): " + response.GetStatusString());
 
             return response.TimeStampToken.GetEncoded();
