@@ -427,11 +427,11 @@ namespace GalriRix
             float top;
             int pageTemp;
             int startAt;
-            int numDescARP = 0;
+            int numFieldPos = 0;
 
             #region pesquisaPosicao
             //pesquisa na vertical (0) ou na horizontal (1)
-            bool vert = (strPos.ToLower().IndexOf("pesqvert") < 0);
+            bool horizontal = (strPos.ToLower().IndexOf("pesqvert") < 0);
 
             //inicia pesquisa a partir da 1ª página (first) ou da última (last)
             startAt = 1;
@@ -458,8 +458,8 @@ namespace GalriRix
             foreach (String name in sigs)
             {
                 fieldPos = stp.AcroFields.GetFieldPositions(name);
-                fieldPosTotal[numDescARP] = fieldPos;
-                numDescARP++;
+                fieldPosTotal[numFieldPos] = fieldPos;
+                numFieldPos++;
             }
             #endregion
             #region pageTemp = getPageTemp
@@ -510,7 +510,7 @@ namespace GalriRix
                 }
 
                 bool posMinOk = true;
-                for (i = 0; posMinOk && (i < numDescARP); i++)
+                for (i = 0; posMinOk && (i < numFieldPos); i++)
                 {
                     fieldPos = fieldPosTotal[i];
                     if (fieldPos != null)
@@ -530,7 +530,7 @@ namespace GalriRix
                 }
                 if (posMinOk)
                     break;
-                if (vert)
+                if (horizontal)
                 {
                     right = left_right * 280 + right;
                     if ((right + 270 + 10) <= pageNo.Right)
@@ -603,7 +603,7 @@ namespace GalriRix
             int i;
             IList<AcroFields.FieldPosition> fieldPos;
 
-            int numDescARP = 0;
+            int numFieldPos = 0;
 
             PdfReader r = new PdfReader(File.ReadAllBytes(pathIn));
             FileStream fos = new FileStream(pathIn, FileMode.OpenOrCreate);
@@ -657,18 +657,18 @@ namespace GalriRix
                 fieldPos = stp.AcroFields.GetFieldPositions(name);
                 if (fieldPos.Count > 0)
                 {
-                    fieldPosTotal[numDescARP] = fieldPos;
-                    numDescARP++;
+                    fieldPosTotal[numFieldPos] = fieldPos;
+                    numFieldPos++;
                 }
             }
 
             strPos = "_Last_Left_Bottom_PesqHori";
-            bool vert;
+            bool horizontal;
             //pesquisa na vertical (0) ou na horizontal (1)
             if ((strPos.ToLower()).IndexOf("pesqvert") >= 0)
-                vert = false;
+                horizontal = false;
             else
-                vert = true;
+                horizontal = true;
 
             //Pesquisa a partir da direita (-1) ou da esquerda (1)
             int left_right = -1;
@@ -680,17 +680,17 @@ namespace GalriRix
             if ((strPos.ToLower()).IndexOf("top") < 0)
                 desc_asc = -desc_asc;
 
-            float left_x_percent;
-            float top_y_percent;
+            float left;
+            float bottom;
             if (left_right < 0)
-                left_x_percent = pageNo.Right - 178f - 10f;
+                left = pageNo.Right - 178f - 10f;
             else
-                left_x_percent = pageNo.Left + 10f;
+                left = pageNo.Left + 10f;
 
             if (desc_asc < 0)
-                top_y_percent = pageNo.Top - signH - 10f;
+                bottom = pageNo.Top - signH - 10f;
             else
-                top_y_percent = pageNo.Bottom + 10f;
+                bottom = pageNo.Bottom + 10f;
 
             bool auxFirst = true;
             if ((1 <= page) && (page <= stp.Reader.NumberOfPages))
@@ -700,7 +700,7 @@ namespace GalriRix
                     bool posMinOk = false;
                     float signPosX2 = signPosX + offsetX;
                     float signPosY2 = signPosY - offsetY;
-                    for (i = 0; i < numDescARP; i++)
+                    for (i = 0; i < numFieldPos; i++)
                     {
                         fieldPos = fieldPosTotal[i];
                         if (fieldPos != null)
@@ -729,40 +729,40 @@ namespace GalriRix
 
                     if (auxFirst)
                     {
-                        signPosX = (float)(left_x_percent * 100.0 / widthA4 / 100.0);
-                        signPosY = (float)(1.0 - ((top_y_percent * 100) / heightA4) / 100.0);
+                        signPosX = (float)(left * 100.0 / widthA4 / 100.0);
+                        signPosY = (float)(1.0 - ((bottom * 100) / heightA4) / 100.0);
                         auxFirst = false;
                     }
                     else
                     {
-                        if (vert)
+                        if (horizontal)
                         {
-                            left_x_percent = 188.0f * left_right + left_x_percent;
-                            if ((left_x_percent + 178 + 10) > pageNo.Right
-                                || (left_x_percent - 10) < pageNo.Left)
+                            left = 188.0f * left_right + left;
+                            if ((left + 178 + 10) > pageNo.Right
+                                || (left - 10) < pageNo.Left)
                             {
                                 if (left_right < 0)
-                                    left_x_percent = pageNo.Right - 178f - 10.0f;
+                                    left = pageNo.Right - 178f - 10.0f;
                                 else
-                                    left_x_percent = pageNo.Left + 10.0f;
-                                top_y_percent = (signH + 10.0f) * desc_asc + top_y_percent;
+                                    left = pageNo.Left + 10.0f;
+                                bottom = (signH + 10.0f) * desc_asc + bottom;
                             }
                         }
                         else
                         {
-                            top_y_percent = (signH + 10.0f) * desc_asc + top_y_percent;
-                            if ((top_y_percent + signH + 10) > pageNo.Top
-                                || (top_y_percent - 10) < pageNo.Bottom)
+                            bottom = (signH + 10.0f) * desc_asc + bottom;
+                            if ((bottom + signH + 10) > pageNo.Top
+                                || (bottom - 10) < pageNo.Bottom)
                             {
                                 if (desc_asc < 0)
-                                    top_y_percent = pageNo.Top - signH - 10.0f;
+                                    bottom = pageNo.Top - signH - 10.0f;
                                 else
-                                    top_y_percent = pageNo.Bottom + 10.0f;
-                                left_x_percent = 188.0f * left_right + left_x_percent;
+                                    bottom = pageNo.Bottom + 10.0f;
+                                left = 188.0f * left_right + left;
                             }
                         }
-                        signPosX = (float)(left_x_percent * 100.0 / widthA4 / 100.0);
-                        signPosY = (float)(1.0 - ((top_y_percent * 100) / heightA4) / 100.0);
+                        signPosX = (float)(left * 100.0 / widthA4 / 100.0);
+                        signPosY = (float)(1.0 - ((bottom * 100) / heightA4) / 100.0);
                     }
                 }
 
@@ -778,12 +778,12 @@ namespace GalriRix
         }
         #endregion
 
-        public static float[] computeSigLocationFromSector(bool m_small_signature, double page_height, double page_width, int sector)
+        public static float[] computeSigLocationFromSector(bool smallSign, double page_height, double page_width, int sector)
         {
             float[] rectf = new float[4];
             int numSectors;
             double signHeight;
-            if (m_small_signature)
+            if (smallSign)
             {
                 numSectors = 36;
                 signHeight = 45;
@@ -841,12 +841,12 @@ namespace GalriRix
             float left;
             int pageTemp;
             int startAt;
-            int numDescARP = 0;
+            int numFieldPos = 0;
 
             #region pesquisaPosicao
             string strPos = "_Last_Left_Bottom_PesqHori";
             //pesquisa na vertical (0) ou na horizontal (1)
-            bool vert = (strPos.ToLower().IndexOf("pesqvert") < 0);
+            bool horizontal = (strPos.ToLower().IndexOf("pesqvert") < 0);
             //inicia pesquisa a partir da 1ª página (first) ou da última (last)
             startAt = 1;
             if (strPos.ToLower().IndexOf("first") < 0)
@@ -873,8 +873,8 @@ namespace GalriRix
             foreach (String name in sigs)
             {
                 fieldPos = stp.AcroFields.GetFieldPositions(name);
-                fieldPosTotal[numDescARP] = fieldPos;
-                numDescARP++;
+                fieldPosTotal[numFieldPos] = fieldPos;
+                numFieldPos++;
             }
             #endregion
             #region pageTemp = getPageTemp
@@ -934,7 +934,7 @@ namespace GalriRix
             while (true)
             {
                 bool posMinOk = true;
-                for (i = 0; posMinOk && (i < numDescARP); i++) {
+                for (i = 0; posMinOk && (i < numFieldPos); i++) {
                     fieldPos = fieldPosTotal[i];
                     if (fieldPos != null) {
                         for (int j = 0; posMinOk && (j < fieldPos.Count); j++) {
@@ -950,7 +950,7 @@ namespace GalriRix
                 }
                 if (posMinOk)
                     break;
-                if (vert) {
+                if (horizontal) {
                     left = left_right * 188 + left;
                     if ((left + 178 + 10) > pageNo.Right || (left - 10) < pageNo.Left)
                     {
@@ -1222,7 +1222,7 @@ namespace GalriRix
         #endregion method SignHashed
 
         #region method deleteField
-        public static int deleteField(string fileNameIn, string directoryOut, string fieldName)
+        public static int deleteField(string fileNameIn, string fileNameOut, string fieldName)
         {
             PdfStamper stp = null;
             FileStream fos =null;
@@ -1231,7 +1231,7 @@ namespace GalriRix
             try
             {
                 pdfReader = new PdfReader(File.ReadAllBytes(fileNameIn));
-                fos = new FileStream(directoryOut, FileMode.Create);
+                fos = new FileStream(fileNameOut, FileMode.Create);
                 stp = new PdfStamper(pdfReader, fos);
 
                 IList<AcroFields.FieldPosition> fieldPosition=null;
@@ -1377,19 +1377,19 @@ namespace GalriRix
         #region method GetSignFieldName
         public static string GetSignFieldName(PdfStamper pdfStamper)
         {
-            String signersupName = "Assinatura";
+            String signFieldName = "Assinatura";
             int num = 1;
 
-            if (pdfStamper != null && pdfStamper.Reader.AcroFields.GetFieldPositions(signersupName) != null)
+            if (pdfStamper != null && pdfStamper.Reader.AcroFields.GetFieldPositions(signFieldName) != null)
             {
                 do
                 {
                     num++;
                 }
-                while (pdfStamper.Reader.AcroFields.GetFieldPositions("" + num + "ª " + signersupName) != null);
-                signersupName = "" + num + "ª " + signersupName;
+                while (pdfStamper.Reader.AcroFields.GetFieldPositions("" + num + "ª " + signFieldName) != null);
+                signFieldName = "" + num + "ª " + signFieldName;
             }
-            return signersupName;
+            return signFieldName;
         }
         #endregion method GetSignFieldName
 
