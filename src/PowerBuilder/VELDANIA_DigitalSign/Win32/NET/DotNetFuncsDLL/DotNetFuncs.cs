@@ -31,7 +31,7 @@ namespace GalriRix
         static int m_nsNumInit = 0;
         bool m_bAutoInit = false;
         bool m_bAutoExit = false;
-        unsafe static IntPtr m_hModPTEID = (IntPtr) 0;
+        unsafe static IntPtr m_hModPTEID = IntPtr.Zero;
         
         [DllImport("user32.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
         private static extern IntPtr GetActiveWindow();
